@@ -1,0 +1,29 @@
+namespace VSGeneric.Properties {
+    
+    
+    public class Settings : global::System.Configuration.ApplicationSettingsBase {
+        private static Settings m_Value = null;
+
+        private static object m_SyncObject = new object();
+
+        public Settings () {
+    }
+
+        public static Settings Value {
+            get {
+                if ((m_Value == null)) {
+                    object sync = m_SyncObject;
+                    System.Threading.Monitor.Enter(sync);
+                    try {
+                        if ((m_Value == null)) {
+                            m_Value = new Settings();
+                        }
+                    } finally {
+                        System.Threading.Monitor.Exit(sync);
+                    }
+                }
+                return m_Value;
+            }
+        }
+    }
+}
