@@ -107,13 +107,9 @@ namespace VSGeneric
             // The factory comes from the first registered provider, not from configuration.
             DbProviderFactory dbFactory = GetProviderFactoryFromUserInput();
 
-            // SupportedClasses is a flags value, so masking with DbConnection and testing for a
-            // nonzero result means the factory can build connections. Callers must handle a null
-            // return when it cannot.
-            if ((dbFactory.SupportedClasses & DbProviderSupportedClasses.DbConnection) > 0)
-                return dbFactory.CreateConnection();
-            else
-                return null;
+            // A factory that cannot build connections returns null from CreateConnection, so
+            // callers must handle a null return.
+            return dbFactory.CreateConnection();
         }
 
         /// <summary>
@@ -154,19 +150,16 @@ namespace VSGeneric
         // First get the connection string from app.config;
         // Notice the name of the entry should also be
         // passed in from config file, but I'm hard wiring it in this dummy tut
-        ConnectionStringSettings settings = ConfigurationSettings.ConnectionStrings["Publications"];
+        ConnectionStringSettings settings = ConfigurationManager.ConnectionStrings["Publications"];
 
         // Let's create and init the db provider factory
         DbProviderFactory dbFactory = DbProviderFactories.GetFactory(settings.ProviderName);
 
-        // Same flags test as in GetConnectionBaseClass2. When it fails, result stays null and no
-        // connection string is applied.
-        if ((dbFactory.SupportedClasses & DbProviderSupportedClasses.DbConnection) > 0)
+        // The factory hands back an unconfigured connection, or null when it cannot build
+        // connections; then result stays null and no connection string is applied.
+        result = dbFactory.CreateConnection();
+        if (result != null)
         {
-	    // The factory hands back an unconfigured connection, so the connection string has to be
-	    // assigned after creation and before the connection is opened.
-	    result = dbFactory.CreateConnection();
-
 	    // Pay attention, the connection and its str needs to be initialized just as I'm telling you!!!
 	    result.ConnectionString = settings.ConnectionString;
 	}
@@ -187,7 +180,7 @@ namespace VSGeneric
             DbProviderFactory dbFactory = GetProviderFactoryFromUserInput();
 
             // Get an evumerator to web sources if the target database can produce it
-            if ((dbFactory.SupportedClasses & DbProviderSupportedClasses.DbDataSourceEnumerator) > 0)
+            if (dbFactory.CanCreateDataSourceEnumerator)
             {
                 // Create the enumerator for querying for servers
                 DbDataSourceEnumerator servers = dbFactory.CreateDataSourceEnumerator();
@@ -220,7 +213,7 @@ namespace VSGeneric
         public void RewriteConnectionStringAndUpdateConfigFile(DbProviderFactory f, string dataSource)
         {
             // Get the configuration of the executable for our app in question
-            Configuration appConfig = Configuration.GetExeConfiguration(_progname, ConfigurationUserLevel.None);
+            Configuration appConfig = ConfigurationManager.OpenExeConfiguration(_progname);
 
             // Create a base class for the dictionary of connection strings we'll be using
             DbConnectionStringBuilder conStrBuilder = f.CreateConnectionStringBuilder();
@@ -238,7 +231,7 @@ namespace VSGeneric
                 // Set the the new information back for our application
                 appConfig.ConnectionStrings.ConnectionStrings["Publications"].ConnectionString = conStrBuilder.ConnectionString;
                 // Save back to app.config file
-                appConfig.Update();
+                appConfig.Save();
             }
 
             // Above are the base line elements, but there are offlcourse other fine-tuning elements as well;
