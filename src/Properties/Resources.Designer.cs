@@ -18,7 +18,7 @@ namespace VSGeneric.Properties {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(_resMgr, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VSGeneric.Properties.Resources", typeof(Resources).Assembly);
                     _resMgr = temp;
                 }
                 return _resMgr;
