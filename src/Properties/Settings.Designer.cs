@@ -12,14 +12,10 @@ namespace VSGeneric.Properties {
         public static Settings Value {
             get {
                 if ((m_Value == null)) {
-                    object sync = m_SyncObject;
-                    System.Threading.Monitor.Enter(sync);
-                    try {
+                    lock (m_SyncObject) {
                         if ((m_Value == null)) {
                             m_Value = new Settings();
                         }
-                    } finally {
-                        System.Threading.Monitor.Exit(sync);
                     }
                 }
                 return m_Value;
